@@ -1,0 +1,9 @@
+namespace MCEMediaManager.Code
+{
+    class TVDB
+    {
+        public TVDB()
+        {
+        }
+    }
+}
