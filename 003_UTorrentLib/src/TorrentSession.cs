@@ -284,11 +284,10 @@ namespace UTorrentLib
                     if (TorrentsAll[q].Hash == Hash)
                     {
                         TorrentsAll.RemoveAt(q);
-                        items_affected = true;
                         break;
                     }
                 }
-// If not in AllTorrents, make sure it was in torrents downloading.
+// Then drop it from the one list that holds it, starting with torrents downloading.
                 if (!items_affected)
                 {
                     for (int q = 0; q < TorrentsDownloading.Count; q++)
@@ -345,6 +344,8 @@ namespace UTorrentLib
             wRes = (HttpWebResponse)wReq.GetResponse();
             StreamReader sr = new StreamReader(wRes.GetResponseStream(), Encoding.UTF8);
             string strResult = sr.ReadToEnd();
+            // Closing frees the connection; unclosed replies use up the host's connection limit.
+            wRes.Close();
             object rtn = JavaScriptConvert.DeserializeObject(strResult);
             return (JavaScriptObject)rtn;
         }
