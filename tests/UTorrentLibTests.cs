@@ -34,7 +34,7 @@ namespace Tests
             return names.Trim();
         }
 
-        static UTorrent Row(string row)
+        internal static UTorrent Row(string row)
         {
             return new UTorrent((JavaScriptArray)JavaScriptConvert.DeserializeObject(row), null);
         }

@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using Newtonsoft.Json;
 using UTorrentLib;
 using WinTestBinding;
 using Xunit;
@@ -28,8 +27,7 @@ namespace Tests
 
         static UTorrent Row(string name, long size)
         {
-            string json = "[\"" + name + "\", 201, \"" + name + "\", " + size + ", 0, 0, 0, 0, 0, 0, -1, \"\", 0, 0, 0, 0, 0, 0, 0]";
-            return new UTorrent((JavaScriptArray)JavaScriptConvert.DeserializeObject(json), null);
+            return UTorrentLibTests.Row("[\"" + name + "\", 201, \"" + name + "\", " + size + "]");
         }
 
         [Fact]

@@ -165,7 +165,6 @@ namespace Stubs
                     if (row != null)
                     {
                         row.Remove();
-                        m_Changed.Remove(hash);
                         m_Removed[hash] = ++m_iToken;
                     }
                     break;
