@@ -122,6 +122,10 @@ namespace Tests
 
             Assert.False(((TorrentItem)page.Content[0]).Download());
             Assert.Contains("There was an error downloading Lost - S04E02.avi", m_Console.ToString());
+
+            // The failed session is not kept, so the mended setting is read on the next try.
+            SetPassword("secret");
+            Assert.True(((TorrentItem)page.Content[0]).Download());
         }
 
         [Theory]
@@ -131,6 +135,7 @@ namespace Tests
         [InlineData("Smallville-1002.mkv", "Smallville - S10E02.mkv")]
         [InlineData("Lost_WABC_2007_05_13_20_00_00.dvr-ms", "Lost - 13052007.dvr-ms")]
         [InlineData("s01e02.avi", "s01e02.avi")]
+        [InlineData("Lost_WABC.dvr-ms", "Lost_WABC.dvr-ms")]
         public void FixNameTidiesReleaseNames(string name, string expected)
         {
             Assert.Equal(expected, TorrentItem.FixName(name));

@@ -75,6 +75,12 @@ namespace Tests
             m_Session.UpdateLists();
             Assert.Equal("lost", Names(m_Session.TorrentsDownloading));
             Assert.Equal("lost scrubs lost", Names(m_Session.TorrentsAll));
+
+            // A download stopped below 100% is finished, as Initialize sorts it.
+            m_Session.TorrentsDownloading[0].Stop();
+            m_Session.UpdateLists();
+            Assert.Equal("", Names(m_Session.TorrentsDownloading));
+            Assert.Equal("lost lost", Names(m_Session.TorrentsFinished));
         }
 
         [Fact]

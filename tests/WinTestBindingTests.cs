@@ -75,6 +75,8 @@ namespace Tests
             IBindingList grid = personnes;
             PropertyDescriptor nom = TypeDescriptor.GetProperties(typeof(Personne))["Nom"];
             personnes.SearchComparison = StringComparison.OrdinalIgnoreCase;
+            // A person with no Nom is passed over.
+            personnes.Add(new Personne(null, "Paul"));
 
             personnes.SearchMode = StringSearchMode.StartsWith;
             Assert.Equal(1, grid.Find(nom, "du"));

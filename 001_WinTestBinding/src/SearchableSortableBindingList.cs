@@ -108,8 +108,11 @@ namespace WinTestBinding
             foreach (T item in UnderlyingList)
             {
                 // Reads the property by name through reflection on the runtime type, then compares
-                // its text.
-                string sVal = item.GetType().GetProperty(prop.Name).GetValue(item, null).ToString();
+                // its text. An item whose value is null is passed over.
+                object oVal = item.GetType().GetProperty(prop.Name).GetValue(item, null);
+                if (oVal == null)
+                    continue;
+                string sVal = oVal.ToString();
                 bool bFind = false;
                 switch (SearchMode)
                 {

@@ -124,8 +124,10 @@ namespace MCEMediaManager
             // DVR-MS Files
             if (sExt == "dvr-ms")
             {
-                // Needs at least five underscore fields; fields 4, 3 and 2 are joined in that
-                // order after the first.
+                // Needs at least five underscore fields, else the name is left as it is; fields 4,
+                // 3 and 2 are joined in that order after the first.
+                if (sInput.Split('_').Length < 5)
+                    return sOrigInput;
                 string sM = sInput.Split('_')[4] + sInput.Split('_')[3] + sInput.Split('_')[2];
                 sInput = sInput.Substring(0, sInput.IndexOf("_")) + " - " + sM + ".dvr-ms";
                 return sInput;

@@ -74,8 +74,8 @@ namespace MCEMediaManager
         { 
             get 
             {
-                // Created once. A failed Initialize is swallowed and never retried, so later calls
-                // get the same session.
+                // Kept once Initialize succeeds. After a failed one this caller gets the session
+                // uninitialized, and the next call builds a new one from the settings.
                 if (_CurrentTorrentSession == null)
                 {
                     _CurrentTorrentSession = new TorrentSession(uTorrentServer, uTorrentUsername, uTorrentPassword, uTorrentPort);
@@ -85,6 +85,9 @@ namespace MCEMediaManager
                     }
                     catch
                     {
+                        TorrentSession failedSession = _CurrentTorrentSession;
+                        _CurrentTorrentSession = null;
+                        return failedSession;
                     }
                 }
                 return _CurrentTorrentSession;

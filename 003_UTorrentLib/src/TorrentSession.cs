@@ -170,8 +170,8 @@ namespace UTorrentLib
                     if (((string)newTorrents[i][0] == m_TorrentsDownloading[q].Hash))
                     {
                         // 1000 is the raw value for complete, matching Progress == 100 in
-                        // Initialize.
-                        if ((long)newTorrents[i][4] != 1000)
+                        // Initialize; a torrent stays only while it is started and not complete.
+                        if ((long)newTorrents[i][4] != 1000 && ((((int)(long)newTorrents[i][1]) & 1) == 1))
                         {
                             m_TorrentsDownloading[q].m_jsTorrent = newTorrents[i];
                         }

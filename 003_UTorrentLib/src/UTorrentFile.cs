@@ -46,7 +46,9 @@ namespace UTorrentLib
         {
             get
             {
-                // Whole percent, truncated: 750 of 1000 bytes gives 75.
+                // Whole percent, truncated: 750 of 1000 bytes gives 75. An empty file is complete.
+                if (FileSize == 0)
+                    return 100;
                 return (int)((double)Downloaded / (double)FileSize * 100);
             }
         }
