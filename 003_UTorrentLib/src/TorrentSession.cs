@@ -171,7 +171,7 @@ namespace UTorrentLib
                     {
                         // 1000 is the raw value for complete, matching Progress == 100 in
                         // Initialize; a torrent stays only while it is started and not complete.
-                        if ((long)newTorrents[i][4] != 1000 && ((((int)(long)newTorrents[i][1]) & 1) == 1))
+                        if ((long)newTorrents[i][4] != 1000 && (((UTorrentStatus)(long)newTorrents[i][1] & UTorrentStatus.Started) == UTorrentStatus.Started))
                         {
                             m_TorrentsDownloading[q].m_jsTorrent = newTorrents[i];
                         }
@@ -184,7 +184,7 @@ namespace UTorrentLib
                             tmp.m_jsTorrent = newTorrents[i];
                             // Bit 1 is Started, so a complete torrent that is still running seeds,
                             // and one that has stopped counts as finished.
-                            if (((((int)(long)newTorrents[i][1]) & 1) == 1))
+                            if (((UTorrentStatus)(long)newTorrents[i][1] & UTorrentStatus.Started) == UTorrentStatus.Started)
                                 m_TorrentsSeeding.Add(tmp);
                             else
                                 m_TorrentsFinished.Add(tmp);
@@ -201,7 +201,7 @@ namespace UTorrentLib
                     {
                         if ((string)newTorrents[i][0] == m_TorrentsSeeding[q].Hash)
                         {
-                            if ((((int)(long)newTorrents[i][1]) & 1) == 1) /* It's still seeding. */
+                            if (((UTorrentStatus)(long)newTorrents[i][1] & UTorrentStatus.Started) == UTorrentStatus.Started) /* It's still seeding. */
                             {
                                 m_TorrentsSeeding[q].m_jsTorrent = newTorrents[i];
                             }
@@ -227,7 +227,7 @@ namespace UTorrentLib
                         {
                             // A finished torrent that starts again goes back to Seeding if
                             // complete, and to Downloading if not.
-                            if ((((int)(long)newTorrents[i][1]) & 1) == 1) /* Its running, either its seeding or downloading. */
+                            if (((UTorrentStatus)(long)newTorrents[i][1] & UTorrentStatus.Started) == UTorrentStatus.Started) /* Its running, either its seeding or downloading. */
                             {
                                 UTorrent tmp = m_TorrentsFinished[q];
                                 tmp.m_jsTorrent = newTorrents[i];
@@ -346,8 +346,7 @@ namespace UTorrentLib
             string strResult = sr.ReadToEnd();
             // Closing frees the connection; unclosed replies use up the host's connection limit.
             wRes.Close();
-            object rtn = JavaScriptConvert.DeserializeObject(strResult);
-            return (JavaScriptObject)rtn;
+            return (JavaScriptObject)JavaScriptConvert.DeserializeObject(strResult);
         }
 
         public bool AddTorrentFromURL(Uri url)

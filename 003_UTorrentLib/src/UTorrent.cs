@@ -39,8 +39,7 @@ namespace UTorrentLib
             get
             {
                 // Unboxes to long before the enum cast, because JSON numbers arrive as boxed long.
-                long dataValue = (long)m_jsTorrent[1];
-                return (UTorrentStatus)dataValue;
+                return (UTorrentStatus)(long)m_jsTorrent[1];
             }
         }
         public string Name
@@ -63,9 +62,7 @@ namespace UTorrentLib
             {
                 // The raw value is in tenths of a percent, 0 to 1000. Dividing by 10 and flooring
                 // gives 995 -> 99, and only 1000 gives 100.
-                long progress = (long)m_jsTorrent[4];
-                double dProgress = Math.Floor(((double)progress / 10.0));
-                return (int)dProgress;
+                return (int)Math.Floor((long)m_jsTorrent[4] / 10.0);
             }
         }
         public long Downloaded
@@ -193,16 +190,14 @@ namespace UTorrentLib
         {
             get
             {
-                long SeedsConnected = this.SeedsConnected;
-                return SeedsConnected.ToString() + "(" + this.SeedsInSwarm.ToString() + ")";
+                return this.SeedsConnected.ToString() + "(" + this.SeedsInSwarm.ToString() + ")";
             }
         }
         public string fPeers
         {
             get
             {
-                long PeersConnected = this.PeersConnected;
-                return PeersConnected.ToString() + "(" + this.PeersInSwarm.ToString() + ")";
+                return this.PeersConnected.ToString() + "(" + this.PeersInSwarm.ToString() + ")";
             }
         }
         public string fETA

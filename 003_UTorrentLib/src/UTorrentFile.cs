@@ -56,9 +56,9 @@ namespace UTorrentLib
         {
             get
             {
-                // Unboxes to long first, because a boxed long cannot be unboxed straight to int,
-                // then narrows to the enum.
-                return (TorrentFilePriority)(int)(long)mFile[3];
+                // Unboxes to long first, because a boxed long cannot be unboxed straight to the
+                // enum, then converts to it.
+                return (TorrentFilePriority)(long)mFile[3];
             }
         }
         
