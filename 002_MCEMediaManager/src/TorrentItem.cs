@@ -231,20 +231,20 @@ namespace MCEMediaManager
             // all other characters into lower case.
             foreach (char c in stringInput)
             {
-                char lower = c;
-                if (Char.IsWhiteSpace(lower))
+                char current = c;
+                if (Char.IsWhiteSpace(current))
                     UpperCaseNext = true;
                 else
                 {
                     // A digit also clears the flag, so "24HOURS" becomes "24hours".
-                    if (Char.IsLetter(lower) && UpperCaseNext != false)
-                        lower = char.ToUpper(lower);
+                    if (Char.IsLetter(current) && UpperCaseNext)
+                        current = char.ToUpper(current);
                     else
-                        lower = char.ToLower(lower);
+                        current = char.ToLower(current);
 
                     UpperCaseNext = false;
                 }
-                sb.Append(lower);
+                sb.Append(current);
             }
             return sb.ToString();
         }

@@ -29,24 +29,21 @@ namespace MCEMediaManager
             get
             {
                 // Missing values fall back to these placeholder defaults.
-                string sUTorrentServer = (string)RootRegKey.GetValue("uTorrentServer", "servername");
-                return sUTorrentServer;
+                return (string)RootRegKey.GetValue("uTorrentServer", "servername");
             }
         }
         public string uTorrentUsername
         {
             get
             {
-                string sUTorrentUsername = (string)RootRegKey.GetValue("uTorrentUsername", "username");
-                return sUTorrentUsername;
+                return (string)RootRegKey.GetValue("uTorrentUsername", "username");
             }
         }
         public string uTorrentPassword
         {
             get
             {
-                string sUTorrentPassword = (string)RootRegKey.GetValue("uTorrentPassword", "password");
-                return sUTorrentPassword;
+                return (string)RootRegKey.GetValue("uTorrentPassword", "password");
             }
         }
         public int uTorrentPort
@@ -55,8 +52,7 @@ namespace MCEMediaManager
             {
                 // Accepts a DWORD or a numeric string; other text makes Convert throw
                 // FormatException.
-                int iUTorrentPort = Convert.ToInt32(RootRegKey.GetValue("uTorrentPort", 1234));
-                return iUTorrentPort;
+                return Convert.ToInt32(RootRegKey.GetValue("uTorrentPort", 1234));
             }
         }
         // Private variables
